@@ -66,8 +66,8 @@ namespace MP42AVIEdit
             // Requis pour la prise en charge du Concepteur Windows Forms
             //
             InitializeComponent();
-            combo_codec_HQ.TabIndex=0;
-            combo_codec_LQ.TabIndex=0;
+            combo_codec_HQ.SelectedIndex=0;
+            combo_codec_LQ.SelectedIndex=0;
             NbJobs=0;
             DoneJobs=0;
             // Holds the argument strings for one run, indexed 0 to NbJobs-1.
@@ -78,7 +78,7 @@ namespace MP42AVIEdit
             // option starts with a space so it can be appended straight onto an argument string.
             audio_options[0]=" -an";
             audio_options[1]=" -acodec pcm_s16le";
-            audio_options[2]=" -acodec mp2 -ar 44100 -ab 128";
+            audio_options[2]=" -acodec mp2 -ar 44100 -ab 128k";
 
             video_options=new string[4];
             // Video choices by index: 0 copies the stream, 1 and 2 match the HQ combo order
@@ -86,7 +86,7 @@ namespace MP42AVIEdit
             video_options[0]=" -vcodec copy";
             video_options[1]=" -vcodec huffyuv -pix_fmt yuv422p";
             video_options[2]=" -strict -2 -vcodec ffvhuff -pred 2";
-            video_options[3]=" -vcodec mpeg1video -b 3000 -aspect 16:9 -s cif";
+            video_options[3]=" -vcodec mpeg1video -b 3000k -aspect 16:9 -s cif";
         }
 
         /// <summary>
@@ -486,6 +486,50 @@ namespace MP42AVIEdit
         }
         #endregion
         #region Execution Methods
+        private void CreateArgsList()
+        {
+            string audio,audio_lq,input,dir,name,out_dir;
+            // Without No Audio or Uncompressed, ffmpeg picks its own audio codec for AVI.
+            if(check_no_audio.Checked)
+                audio=audio_options[0];
+            else if(check_uncomp_audio.Checked)
+                audio=audio_options[1];
+            else
+                audio="";
+            // MP2 only applies to the LQ proxy; otherwise it takes the same audio as the others.
+            if(!check_no_audio.Checked && check_mp3_audio.Checked)
+                audio_lq=audio_options[2];
+            else
+                audio_lq=audio;
+
+            // CheckedItems, not SelectedItems: the list selects one row at a time.
+            for(int i=0;i<MP4ListBox.CheckedItems.Count;i++)
+            {
+                input=MP4ListBox.CheckedItems[i].ToString();
+                dir=Path.GetDirectoryName(input);
+                name=Path.GetFileNameWithoutExtension(input);
+                // Paths are quoted as they may hold spaces; -y lets a new run overwrite the
+                // outputs instead of prompting for an answer.
+                if(check_gen_copy.Checked)
+                    JobArgsListing[NbJobs++]="-y -i \""+input+"\""+video_options[0]+audio+" \""+Path.Combine(dir,name+".avi")+"\"";
+                if(check_gen_HQ.Checked)
+                {
+                    out_dir=dir;
+                    // ffmpeg does not create a missing output folder.
+                    if(check_adddir_hq.Checked)
+                        out_dir=Directory.CreateDirectory(Path.Combine(dir,HQ_sub_dir.Text)).FullName;
+                    JobArgsListing[NbJobs++]="-y -i \""+input+"\""+video_options[combo_codec_HQ.SelectedIndex+1]+audio+" \""+Path.Combine(out_dir,name+"_HQ.avi")+"\"";
+                }
+                if(check_gen_LQ.Checked)
+                {
+                    out_dir=dir;
+                    if(check_adddir_lq.Checked)
+                        out_dir=Directory.CreateDirectory(Path.Combine(dir,LQ_sub_dir.Text)).FullName;
+                    // MPEG1 is the LQ combo's only codec.
+                    JobArgsListing[NbJobs++]="-y -i \""+input+"\""+video_options[3]+audio_lq+" \""+Path.Combine(out_dir,name+"_LQ.avi")+"\"";
+                }
+            }
+        }
         private void ExecuteJobsList()
         {
             // One Process object serves every job. Close releases the finished run before the next
@@ -495,6 +539,7 @@ namespace MP42AVIEdit
             int nb_iter;
             uint skip;
             StreamReader sr;
+            string line;
 
             // The encoder's stderr opens with a fixed block of header lines that are echoed before
             // progress output. With audio disabled, one fewer line is expected, so 16 drops to 15.
@@ -517,31 +562,42 @@ namespace MP42AVIEdit
                 proc.StartInfo=psi;
                 proc.Start();
                 sr=proc.StandardError;
-                // Reads exactly nb_iter lines. Each ReadLine blocks until the encoder writes a
-                // line, so this count has to match the header length.
-                for(skip=(uint)nb_iter;skip>0;skip--)
+                // Reads the nb_iter header lines, or fewer when the encoder stops early (a missing
+                // input): at the end of its output ReadLine gives null, which AppendText does not take.
+                // Controls are only touched on the form's thread, through Invoke: Mono's X11
+                // driver is not thread-safe and hangs when this thread draws.
+                for(skip=(uint)nb_iter;skip>0 && (line=sr.ReadLine())!=null;skip--)
                 {
-                    errorTextBox.AppendText("\n");
-                    errorTextBox.AppendText(sr.ReadLine()); 
+                    Invoke((MethodInvoker)delegate
+                    {
+                        errorTextBox.AppendText("\n");
+                        errorTextBox.AppendText(line); 
+                    });
                 }
-                errorTextBox.AppendText("\n");
-                // Echoes progress lines until the encoder exits, refreshing the box so output
-                // appears while the job runs.
-                while(!proc.HasExited)
+                Invoke((MethodInvoker)delegate{errorTextBox.AppendText("\n");});
+                // Echoes progress lines until the encoder closes its output (ReadLine gives null),
+                // refreshing the box so output appears while the job runs.
+                while((line=sr.ReadLine())!=null)
                 {
-                    errorTextBox.AppendText(sr.ReadLine());
-                    errorTextBox.AppendText("\n");
-                    errorTextBox.Refresh();
+                    Invoke((MethodInvoker)delegate
+                    {
+                        errorTextBox.AppendText(line);
+                        errorTextBox.AppendText("\n");
+                        errorTextBox.Refresh();
+                    });
                 }
                 proc.Close();
-                errorTextBox.AppendText("\n-----------------------------------------------");
                 DoneJobs+=1;
-                // Step is 1 and Maximum is NbJobs, so the bar is full exactly when the last job
-                // finishes.
-                this.progressBar1.PerformStep();
-                label_done_jobs.Text="Done Jobs "+DoneJobs.ToString()+" of "+NbJobs.ToString();
-                label_done_jobs.Refresh();
-                progressBar1.Refresh();
+                Invoke((MethodInvoker)delegate
+                {
+                    errorTextBox.AppendText("\n-----------------------------------------------");
+                    // Step is 1 and Maximum is NbJobs, so the bar is full exactly when the last job
+                    // finishes.
+                    this.progressBar1.PerformStep();
+                    label_done_jobs.Text="Done Jobs "+DoneJobs.ToString()+" of "+NbJobs.ToString();
+                    label_done_jobs.Refresh();
+                    progressBar1.Refresh();
+                });
             }
             MessageBox.Show("Conversions are done!","MP42AVIEdit",MessageBoxButtons.OK,MessageBoxIcon.Information);
         }
@@ -582,6 +638,29 @@ namespace MP42AVIEdit
         }
         #endregion
         #region GUI Events
+        private void Form1_ShowFolderDialog(object sender, System.EventArgs e)
+        {
+            if(folderBrowserDialog1.ShowDialog()==DialogResult.OK)
+            {
+                DirPath=folderBrowserDialog1.SelectedPath;
+                textBox_mp4_dir.Text=DirPath;
+                // The extension is tested here because a "*.mp4" pattern is case-sensitive under
+                // Mono and would skip .MP4 files.
+                DirFileListing=Array.FindAll(Directory.GetFiles(DirPath),f => Path.GetExtension(f).ToLower()==".mp4");
+                Array.Sort(DirFileListing,StringComparer.OrdinalIgnoreCase);
+                MP4ListBox.Items.AddRange(DirFileListing);
+            }
+        }
+
+        private void combo_codec_HQ_SelectedIndexChanged(object sender, System.EventArgs e)
+        {
+            // Item order matches video_options[1] and [2].
+            if(combo_codec_HQ.SelectedIndex==0)
+                label_codec_HQ.Text="HuffYUV: lossless, 4:2:2. Large files that most editors can read.";
+            else
+                label_codec_HQ.Text="FFVHuff: FFmpeg's lossless HuffYUV variant. Smaller files, but the editor needs a decoder that knows it.";
+        }
+
         private void button_run_Click(object sender, System.EventArgs e)
         {
             // Counters restart on every run so the label and progress bar count only this batch.
