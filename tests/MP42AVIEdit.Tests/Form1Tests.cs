@@ -140,13 +140,13 @@ namespace MP42AVIEdit.Tests
             all.Checked=true;
             Assert.Equal(2,list.CheckedItems.Count);
             all.Checked=false;
-            Assert.Equal(0,list.CheckedItems.Count);
+            Assert.Empty(list.CheckedItems);
 
             Get<RichTextBox>("errorTextBox").Text="log";
             Get<Label>("label_done_jobs").Visible=true;
             Get<ProgressBar>("progressBar1").Visible=true;
             Get<Button>("button_clear").PerformClick();
-            Assert.Equal(0,list.Items.Count);
+            Assert.Empty(list.Items);
             Assert.Equal("",Get<RichTextBox>("errorTextBox").Text);
             Assert.False(Get<Label>("label_done_jobs").Visible);
             Assert.False(Get<ProgressBar>("progressBar1").Visible);
