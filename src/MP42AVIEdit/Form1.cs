@@ -501,6 +501,8 @@ namespace MP42AVIEdit
                 audio_lq=audio_options[2];
             else
                 audio_lq=audio;
+            // Up to three jobs a checked file: a fixed size would overflow on a large folder.
+            JobArgsListing=new string[3*MP4ListBox.CheckedItems.Count];
 
             // CheckedItems, not SelectedItems: the list selects one row at a time.
             for(int i=0;i<MP4ListBox.CheckedItems.Count;i++)
@@ -599,7 +601,14 @@ namespace MP42AVIEdit
                     progressBar1.Refresh();
                 });
             }
-            MessageBox.Show("Conversions are done!","MP42AVIEdit",MessageBoxButtons.OK,MessageBoxIcon.Information);
+            Invoke((MethodInvoker)delegate
+            {
+                // The closing box is a window too, so it opens on the form's thread. This batch no
+                // longer reads NbJobs or JobArgsListing, so Run and Clear may reset them again.
+                button_run.Enabled=true;
+                button_clear.Enabled=true;
+                MessageBox.Show("Conversions are done!","MP42AVIEdit",MessageBoxButtons.OK,MessageBoxIcon.Information);
+            });
         }
         private void check_gen_LQ_CheckedChanged(object sender, System.EventArgs e)
         {
@@ -677,7 +686,11 @@ namespace MP42AVIEdit
                 label_done_jobs.Visible=true;
                 progressBar1.Maximum=NbJobs;
                 progressBar1.Step=1;
+                progressBar1.Value=0;
                 progressBar1.Visible=true;
+                // Run and Clear would reset the counters and arguments that the worker reads.
+                button_run.Enabled=false;
+                button_clear.Enabled=false;
                 (new Thread(new ThreadStart(ExecuteJobsList))).Start();
             }
             else
@@ -695,7 +708,7 @@ namespace MP42AVIEdit
             else
             {
                 check_uncomp_audio.Enabled=true;
-                check_mp3_audio.Enabled=true;
+                check_mp3_audio.Enabled=check_gen_LQ.Checked;
             }
         }
 

@@ -95,21 +95,23 @@ namespace MP42AVIEdit.Tests
                 proc.WaitForExit();
         }
 
-        // Clicks Run and pumps the form's messages until the closing box is open, then closes it.
+        // Clicks Run and pumps the form's messages until the closing box has been closed.
         void RunToTheEnd()
         {
+            bool closed=false;
+            WhenOpen("MP42AVIEdit",f => {f.Close();closed=true;});
             Get<CheckBox>("select_all").Checked=true;
             Get<Button>("button_run").PerformClick();
+            // A second Run or a Clear while the batch converts would reset what the worker reads.
+            Assert.False(Get<Button>("button_run").Enabled || Get<Button>("button_clear").Enabled);
             Stopwatch watch=Stopwatch.StartNew();
-            Form done=null;
-            while((done=OpenForm("MP42AVIEdit"))==null && watch.Elapsed.TotalSeconds<120)
+            while(!closed && watch.Elapsed.TotalSeconds<600)
             {
                 Application.DoEvents();
                 Thread.Sleep(10);
             }
-            Assert.NotNull(done);
-            done.Invoke((MethodInvoker)delegate{done.Close();});
-            Application.DoEvents();
+            Assert.True(closed);
+            Assert.True(Get<Button>("button_run").Enabled && Get<Button>("button_clear").Enabled);
         }
 
         [Fact]
@@ -183,14 +185,17 @@ namespace MP42AVIEdit.Tests
         [Fact]
         public void Run_makes_the_copy_HQ_and_LQ_files_with_log_progress_and_closing_box()
         {
+            // 22 files make 66 jobs, more than a fixed list of 64 holds.
             MakeClip("clip.mp4");
+            for(int i=1;i<22;i++)
+                File.Copy(Path.Combine(dir,"clip.mp4"),Path.Combine(dir,"copy"+i+".mp4"));
             AddFolder("OK");
             Get<CheckBox>("check_gen_HQ").Checked=true;
             Get<CheckBox>("check_gen_LQ").Checked=true;
 
             RunToTheEnd();
 
-            Assert.Equal("Done Jobs 3 of 3",Get<Label>("label_done_jobs").Text);
+            Assert.Equal("Done Jobs 66 of 66",Get<Label>("label_done_jobs").Text);
             ProgressBar progress=Get<ProgressBar>("progressBar1");
             Assert.Equal(progress.Maximum,progress.Value);
             Assert.Contains("Stream mapping",Get<RichTextBox>("errorTextBox").Text);
