@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using System.Threading;
 
 // Opaque handle type, declared as windows.h does.
 struct HINSTANCE__ {}
