@@ -539,7 +539,7 @@ namespace MP42AVIEdit
             Process proc=new Process();
             ProcessStartInfo psi;
             int nb_iter;
-            uint skip;
+            int skip;
             StreamReader sr;
             string line;
 
@@ -568,7 +568,7 @@ namespace MP42AVIEdit
                 // input): at the end of its output ReadLine gives null, which AppendText does not take.
                 // Controls are only touched on the form's thread, through Invoke: Mono's X11
                 // driver is not thread-safe and hangs when this thread draws.
-                for(skip=(uint)nb_iter;skip>0 && (line=sr.ReadLine())!=null;skip--)
+                for(skip=nb_iter;skip>0 && (line=sr.ReadLine())!=null;skip--)
                 {
                     Invoke((MethodInvoker)delegate
                     {
